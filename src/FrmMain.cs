@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
@@ -13,6 +14,117 @@ namespace GalriTec.Evermark.UnitMaster
 {
     public partial class FrmMain : Form
     {
+        private enum SysState
+        {
+            Processing,
+            Summary
+        }
+
+        private bool AllowObjExecution;
+        private RemoteControl mRemoteControl;
+        private PrinterControl mPrinterControl;
+        private List<MachineCenterMaster> mMachineCenterList;
+        private MachineCenterMaster mMachineCenter;
+        private ProductionRunMaster mProdRun;
+        public readonly List<EvermarkLabel> PrintQueue = new();
+        public int CurrentLabelNum;
+        private readonly List<NorthernApex.Evermark.Core.UnitMaster> mOutboundUnitList = new();
+        private readonly List<string> LabelsCounter = new();
+
+        public FrmMain()
+        {
+            InitializeComponent();
+        }
+
+        private void FrmMain_Load(object sender, EventArgs e)
+        {
+            var folder = AppDomain.CurrentDomain.BaseDirectory;
+            mRemoteControl = new RemoteControl(Path.Combine(folder, App.Configuration.ServerDataFile));
+            mPrinterControl = new PrinterControl(Path.Combine(folder, App.Configuration.PrinterFile));
+            AllowObjExecution = true;
+        }
+
+        private void MachineCenterListLoad()
+        {
+            CoreMachineCenterMasterResponse out2 = null;
+            mRemoteControl.MachineCenterMaster_GetAll(ref out2);
+            if (((CoreMessage) out2).IsError)
+            {
+                AppLogger.LogMsg(LogLevel.Err, "FrmMain.MachineCenterListLoad: Failed to load machine centers. ErrMsg: {0}",
+                    ((CoreMessage) out2).ErrMsg);
+                BigMessageBox.Show(
+                    $@"Failed to load machine centers. Error has been logged. Please contact HelpDesk. {((CoreMessage) out2).ErrMsg}",
+                    @"Error", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, 0);
+                return;
+            }
+
+            mMachineCenterList = out2.MachineCenterList;
+        }
+
+        private void SysStateChange(SysState state)
+        {
+            var processing = state == SysState.Processing;
+            btnStartProductionRun.Enabled = !processing;
+            btnEndProductionRun.Enabled = txtInboundTicket.Enabled = tgInbound.Enabled = tgOutbound.Enabled = processing;
+            if (processing)
+            {
+                checkIfProdRunWasExitedWithUnits();
+                return;
+            }
+
+            lblProductionRun.Text = $@"Run: {mProdRun.ProdRun} ended. Labels printed: {LabelsCounter.Count}";
+            LabelsCounter.Clear();
+            tgInbound.Items.Clear();
+            tgOutbound.Items.Clear();
+            PrintQueue.Clear();
+            mOutboundUnitList.Clear();
+            App.Configuration.InboundList = "";
+            App.Configuration.Write();
+        }
+
+        private void txtInboundTicket_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.KeyCode != Keys.Enter || string.IsNullOrWhiteSpace(txtInboundTicket.Text))
+                return;
+            e.SuppressKeyPress = true;
+            CheckExistingTicket(txtInboundTicket.Text.Trim());
+            txtInboundTicket.Clear();
+        }
+
+        /// <summary>
+        /// Adds an inbound unit to the run when its ticket is in the log: a tile, a unit row for the
+        /// commit loop, and its number in the saved InboundList.
+        /// </summary>
+        private void CheckExistingTicket(string labelNum)
+        {
+            CoreTicketLogResponse out2 = null;
+            mRemoteControl.TicketLog_GetByLabelNum(labelNum, ref out2);
+            if (((CoreMessage) out2).IsError || out2.TicketResponse == null)
+            {
+                BigMessageBox.Show($@"Error: could not find ticket no.{labelNum}{Environment.NewLine}{out2.ErrMsg}",
+                    @"Warning", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, 0);
+                return;
+            }
+
+            tgInbound.Items.Add(CreateTile(labelNum, out2.TicketResponse.ItemCode));
+            mOutboundUnitList.Add(new NorthernApex.Evermark.Core.UnitMaster { InboundUnit = Conversions.ToLong(labelNum) });
+            var inboundList = App.Configuration.InboundList.Split(',').Where(x => !string.IsNullOrWhiteSpace(x)).ToList();
+            if (inboundList.Contains(labelNum))
+                return;
+            inboundList.Add(labelNum);
+            App.Configuration.InboundList = string.Join(",", inboundList);
+            App.Configuration.Write();
+        }
+
+        /// <summary>A tile whose element 0 is the label number and element 1 the item code.</summary>
+        internal static TileItem CreateTile(string labelNum, string itemCode)
+        {
+            var tile = new TileItem();
+            tile.Elements.Add(new TileItemElement { Text = labelNum });
+            tile.Elements.Add(new TileItemElement { Text = itemCode });
+            return tile;
+        }
+
         /// <summary>
         /// Opens a run or resumes one. A run stored on the server under the current number is
         /// reused if it is not CLOSED and belongs to this machine center. Otherwise a run numbered
@@ -441,14 +553,14 @@ namespace GalriTec.Evermark.UnitMaster
                         break;
                     default:
                         // Fallback label body in printer command markup; the numbered placeholders
-                        // {0} to {9} are filled by the string.Format call below, in the order of
+                        // {0} to {10} are filled by the string.Format call below, in the order of
                         // its arguments.
-                        result += "       ^FO25,25^A^N,36,36^FDT#: {0}^FS\r\n       ^FO25,60^A^N,36,36^FDITEM: {1}^FS\r\n       ^FO25,95^A0,36,36^FDSIZE: {2}^FS\r\n       ^FO25,130^A0,36,36^FDLF: {3} ^FS\r\n       ^FO25,170^A0,36,36^FDBF: {4}^FS\r\n       ^FO25,205^A0,36,36^FDPC: {5}^FS\r\n       ^FO25,240^A0,36,36^FDLENGTHS: {6}^FS\r\n       ^FO25,280^A0,36,36^FDVENDOR:{7}^FS\r\n       ^FO25,315^A0,36,36^FDSAMPLEMILL^FS\r\n       ^FO25,350^A0,36,36^FDCOUNTED BY {8}^FS\r\n       ^FO25,385^A0,36,36^FDDATE: {9}^FS";
+                        result += "       ^FO25,25^A^N,36,36^FDT#: {0}^FS\r\n       ^FO25,60^A^N,36,36^FDITEM: {1}^FS\r\n       ^FO25,95^A0,36,36^FDSIZE: {2}^FS\r\n       ^FO25,130^A0,36,36^FDLF: {3} ^FS\r\n       ^FO25,170^A0,36,36^FDBF: {4}^FS\r\n       ^FO25,205^A0,36,36^FDPC: {5}^FS\r\n       ^FO25,240^A0,36,36^FDLENGTHS: {6}^FS\r\n       ^FO25,280^A0,36,36^FDVENDOR:{7}^FS\r\n       ^FO25,315^A0,36,36^FDSAMPLEMILL^FS\r\n       ^FO25,350^A0,36,36^FDCOUNTED BY {9}^FS\r\n       ^FO25,385^A0,36,36^FDDATE: {10}^FS";
                         break;
                 }
                 // Argument order must match the placeholder indexes in the templates. The format
-                // list holds twelve values: {8} receives WorkCenter and {9} receives CountedBy, so
-                // DateField and Type are passed but never referenced. Any literal brace in a
+                // list holds twelve values: {9} receives CountedBy and {10} DateField, while
+                // WorkCenter ({8}) and Type are passed but never referenced. Any literal brace in a
                 // template would make string.Format throw, and that exception is caught below.
                 result = string.Format(result, SafeReplace(EvermarkLabel.LabelNum),
                     SafeReplace(EvermarkLabel.ItemCode), SafeReplace(EvermarkLabel.ProductSize),
