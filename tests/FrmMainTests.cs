@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using GalriTec.Evermark.UnitMaster;
 using NorthernApex.Evermark.Core;
@@ -58,6 +59,16 @@ namespace UnitMaster.Tests
 
             Assert.Equal(new[] { "Error" }, Start());
             Assert.Equal(0, App.Configuration.CurrentProductionRun);
+            Assert.True(Form.btnStartProductionRun.Enabled);
+        }
+
+        [Fact]
+        public void StartReportsAServerWithoutMachineCenters()
+        {
+            File.WriteAllText(ServerFile, "<ServerTables />");
+            Open();
+
+            Assert.Equal(new[] { "Error" }, Start());
             Assert.True(Form.btnStartProductionRun.Enabled);
         }
 
@@ -121,9 +132,8 @@ namespace UnitMaster.Tests
         [Fact]
         public void AnEmptyTicketLogNumbersTheFirstLabelOne()
         {
-            var server = File.ReadAllText(ServerFile);
             File.WriteAllText(ServerFile,
-                server.Remove(server.IndexOf("<TicketLog>")).Replace("<ProductionRuns />", "") + "</ServerTables>");
+                Regex.Replace(File.ReadAllText(ServerFile), "<TicketLog>.*</TicketLog>", "", RegexOptions.Singleline));
             Open();
             Start();
             Form.tgInbound.Items.Add(FrmMain.CreateTile("1001", "OAK"));
