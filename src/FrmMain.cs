@@ -380,9 +380,9 @@ namespace GalriTec.Evermark.UnitMaster
                             // cancel can swap it into the queue. A successful print removes the
                             // entry again.
                             dictionary[evermarkLabel] = frmTicket.mEvermarkLabel;
-                            // Each outbound unit in the list triggers a pair of inserts. The
-                            // outbound row is keyed by its inbound unit, and the inbound row is
-                            // keyed by the label number twice.
+                            // Each unit in the list gets an outbound row, keyed by its inbound
+                            // unit. The inbound row, keyed by the label number twice, the ticket
+                            // log insert and the print happen once, until the label is printed.
                             foreach (var unitMaster in mOutboundUnitList)
                             {
                                 NorthernApex.Evermark.Core.UnitMaster outboundUnit = new(mProdRun.ProdRun, unitMaster.InboundUnit,
@@ -399,6 +399,7 @@ namespace GalriTec.Evermark.UnitMaster
                                 if (mRemoteControl.UnitMaster_Insert(outboundUnit, ref out2))
                                 {
                                     if (((CoreMessage)out2).IsError) continue;
+                                    if (!dictionary.ContainsKey(evermarkLabel)) continue;
 
                                     if (mRemoteControl.UnitMaster_Insert(inboundUnit, ref out2))
                                     {

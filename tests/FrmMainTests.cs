@@ -153,10 +153,11 @@ namespace UnitMaster.Tests
         public void CommitStoresThePrintsAndMarksTheQueuedLabel()
         {
             var tile = QueueLabel();
+            Scan("1002");
 
             Assert.Equal(new[] { "Ticket 1042" }, Click(tile, Edit("CountedBy", "R. Stone")));
             var server = Server();
-            Assert.Equal(new[] { (1001L, 1042L), (1042L, 1042L) },
+            Assert.Equal(new[] { (1001L, 1042L), (1042L, 1042L), (1002L, 1042L) },
                 server.Units.Select(u => (u.InboundUnit, u.OutboundUnit)));
             Assert.Equal("R. Stone", server.TicketLog.Single(t => t.LabelNum == "1042").CountedBy);
             Assert.Contains("COUNTED BY R. Stone", Printed);
