@@ -283,7 +283,7 @@ namespace GalriTec.Evermark.UnitMaster
                             {
                                 AppLogger.LogMsg(LogLevel.Err,
                                     "FrmMain.tgInbound_Click: Failed to obtain LabelNum from TicketLog. ErrMsg: {0}",
-                                    ((CoreMessage) out2).ErrMsg);
+                                    ((CoreMessage) out2)?.ErrMsg);
                                 BigMessageBox.Show(
                                     "Failed to obtain LabelNum from TicketLog. Error has been logged. Please contact HelpDesk.",
                                     "Warning", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1,
@@ -368,7 +368,7 @@ namespace GalriTec.Evermark.UnitMaster
                     // The ticket is searched for in the local print queue first. A match is edited
                     // and committed; when nothing matches, the code falls back to reprinting from
                     // the server log.
-                    foreach (var evermarkLabel in PrintQueue)
+                    foreach (var evermarkLabel in PrintQueue.ToList())
                     {
                         if (Operators.CompareString(evermarkLabel.LabelNum, labelNum, false) != 0)
                             continue;
@@ -456,8 +456,8 @@ namespace GalriTec.Evermark.UnitMaster
                         else
                         {
                             // Cancel path: queued labels edited earlier in this loop are replaced
-                            // by their edited versions. This removes and re-adds items in
-                            // PrintQueue while an outer foreach over PrintQueue is still running.
+                            // by their edited versions. The outer foreach runs over a copy of
+                            // PrintQueue, so it may be changed here.
                             foreach (var keyValuePair in dictionary)
                             {
                                 PrintQueue.Remove(keyValuePair.Key);
@@ -528,10 +528,9 @@ namespace GalriTec.Evermark.UnitMaster
             try
             {
                 string result = "";
-                // An item code containing "log" in any casing gets an extra banner. The call
-                // throws if ItemCode is null, and the catch below then makes this method return
-                // null.
-                if (EvermarkLabel.ItemCode.ToLower().Contains("log"))
+                // An item code containing "log" in any casing gets an extra banner. A null
+                // ItemCode gets none.
+                if (EvermarkLabel.ItemCode?.ToLower().Contains("log") == true)
                 {
                     result = result + "\r\n" +
                              "     _|_|      _|_|_|    _|_|_|\r\n   _|    _|  _|        _|      \r\n   _|_|_|_|  _|  _|_|  _|      \r\n   _|    _|  _|    _|  _|      \r\n   _|    _|    _|_|_|    _|_|_|";

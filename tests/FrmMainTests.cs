@@ -226,7 +226,7 @@ namespace UnitMaster.Tests
 
             Assert.StartsWith("\r\n     _|_|      _|_|_|", scrap);
             Assert.DoesNotContain("^FO", scrap);
-            Assert.Null(Form.BuildEvermarkLabel(new EvermarkLabel()));
+            Assert.StartsWith("       ^FO25,25^A^N,36,36^FDT#: ^FS", Form.BuildEvermarkLabel(new EvermarkLabel()));
         }
 
         [Fact]
