@@ -70,7 +70,7 @@ namespace GalriTec.Evermark.UnitMaster
             this.tgOutbound.Location = new System.Drawing.Point(458, 110);
             this.tgOutbound.Name = "tgOutbound";
             this.tgOutbound.Size = new System.Drawing.Size(430, 440);
-            this.tgOutbound.ItemClick += new System.EventHandler<DevExpress.XtraEditors.TileItemEventArgs>(this.FrmMain_ItemClick);
+            this.tgOutbound.ItemClick += new System.EventHandler<DevExpress.XtraEditors.TileItemEventArgs>(this.tgOutbound_ItemClick);
             // 
             // FrmMain
             // 

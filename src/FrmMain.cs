@@ -352,7 +352,7 @@ namespace GalriTec.Evermark.UnitMaster
             }
         }
 
-        private void FrmMain_ItemClick(object sender, TileItemEventArgs e)
+        private void tgOutbound_ItemClick(object sender, TileItemEventArgs e)
         {
             if (!AllowObjExecution)
                 return;
@@ -411,7 +411,7 @@ namespace GalriTec.Evermark.UnitMaster
                                         if (((CoreMessage)out3).IsError)
                                         {
                                             AppLogger.LogMsg(LogLevel.Err,
-                                                "FrmMain.FrmMain_ItemClick: Failed to perform TicketLog_Insert. ErrMsg: {0}",
+                                                "FrmMain.tgOutbound_ItemClick: Failed to perform TicketLog_Insert. ErrMsg: {0}",
                                                 ((CoreMessage)out3).ErrMsg);
                                             BigMessageBox.Show(
                                                 $@"Failed to perform TicketLog insert. Error will be logged. Please contact HelpDesk. {((CoreMessage)out3).ErrMsg}",
@@ -436,7 +436,7 @@ namespace GalriTec.Evermark.UnitMaster
                                             MessageBoxIcon.None, MessageBoxDefaultButton.Button1, 0);
                                         AppLogger.LogMsg(
                                             LogLevel.Warn,
-                                            "FrmMain.FrmMain_ItemClick: Failed to add evermarkLabel to unitMaster. ErrMsg: {0}",
+                                            "FrmMain.tgOutbound_ItemClick: Failed to add evermarkLabel to unitMaster. ErrMsg: {0}",
                                             out2.ErrMsg);
                                     }
                                 }
@@ -448,7 +448,7 @@ namespace GalriTec.Evermark.UnitMaster
                                         MessageBoxIcon.None, MessageBoxDefaultButton.Button1, 0);
                                     AppLogger.LogMsg(
                                         LogLevel.Warn,
-                                        "FrmMain.FrmMain_ItemClick: Failed to add evermarkLabel to unitMaster. ErrMsg: {0}",
+                                        "FrmMain.tgOutbound_ItemClick: Failed to add evermarkLabel to unitMaster. ErrMsg: {0}",
                                         out2.ErrMsg);
                                 }
                             }
