@@ -143,17 +143,17 @@ namespace GalriTec.Evermark.UnitMaster
 
                 if (mMachineCenterList == null)
                     return;
-                var flag = false;
+                var machineCenterFound = false;
                 // There is no break, so if several entries match, the last one wins.
                 foreach (var c in mMachineCenterList)
                 {
                     if (Operators.CompareString(c.MachineCenter, App.Configuration.MachineCenter, false) != 0)
                         continue;
-                    flag = true;
+                    machineCenterFound = true;
                     mMachineCenter = c;
                 }
 
-                if (!flag)
+                if (!machineCenterFound)
                 {
                     // The run cannot start without the machine center, because the new run's
                     // MaterialUM is taken from it.
@@ -164,7 +164,7 @@ namespace GalriTec.Evermark.UnitMaster
                 }
                 else
                 {
-                    var flag2 = true;
+                    var createRun = true;
                     CoreProductionRunMasterResponse out2 = null;
                     mRemoteControl.ProductionRunMaster_GetByProdRunAndMachineID(
                         $@"AGIS{App.Configuration.CurrentProductionRun}", App.Configuration.MachineID, ref out2);
@@ -175,10 +175,10 @@ namespace GalriTec.Evermark.UnitMaster
                     {
                         mProdRun = out2.ProductionRunList[0];
                         lblProductionRun.Text = $@"Run: AGIS{App.Configuration.CurrentProductionRun}";
-                        flag2 = false;
+                        createRun = false;
                     }
 
-                    if (flag2)
+                    if (createRun)
                     {
                         CoreResponse out3 = null;
                         var productionRunMaster = new ProductionRunMaster
@@ -360,7 +360,7 @@ namespace GalriTec.Evermark.UnitMaster
             {
                 try
                 {
-                    var flag = false;
+                    var queued = false;
                     var item = e.Item;
                     var labelNum = item.Elements[0].Text;
                     var _ = item.Elements[1].Text;
@@ -372,7 +372,7 @@ namespace GalriTec.Evermark.UnitMaster
                     {
                         if (Operators.CompareString(evermarkLabel.LabelNum, labelNum, false) != 0)
                             continue;
-                        flag = true;
+                        queued = true;
                         using FrmTicket frmTicket = new(evermarkLabel, false);
                         if (frmTicket.ShowDialog() == DialogResult.OK)
                         {
@@ -468,7 +468,7 @@ namespace GalriTec.Evermark.UnitMaster
 
                     // The label is not queued locally, so it is treated as an existing ticket. It
                     // is fetched from the server and reprinted unchanged.
-                    if (!flag)
+                    if (!queued)
                     {
                         CoreTicketLogResponse out3 = null;
                         mRemoteControl.TicketLog_GetByLabelNum(labelNum, ref out3);
