@@ -48,12 +48,12 @@ namespace GalriTec.Evermark.UnitMaster
         {
             CoreMachineCenterMasterResponse out2 = null;
             mRemoteControl.MachineCenterMaster_GetAll(ref out2);
-            if (((CoreMessage) out2).IsError)
+            if (out2.IsError)
             {
                 AppLogger.LogMsg(LogLevel.Err, "FrmMain.MachineCenterListLoad: Failed to load machine centers. ErrMsg: {0}",
-                    ((CoreMessage) out2).ErrMsg);
+                    out2.ErrMsg);
                 BigMessageBox.Show(
-                    $@"Failed to load machine centers. Error has been logged. Please contact HelpDesk. {((CoreMessage) out2).ErrMsg}",
+                    $@"Failed to load machine centers. Error has been logged. Please contact HelpDesk. {out2.ErrMsg}",
                     @"Error", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1, 0);
                 return;
             }
@@ -99,7 +99,7 @@ namespace GalriTec.Evermark.UnitMaster
         {
             CoreTicketLogResponse out2 = null;
             mRemoteControl.TicketLog_GetByLabelNum(labelNum, ref out2);
-            if (((CoreMessage) out2).IsError || out2.TicketResponse == null)
+            if (out2.IsError || out2.TicketResponse == null)
             {
                 BigMessageBox.Show($@"Error: could not find ticket no.{labelNum}{Environment.NewLine}{out2.ErrMsg}",
                     @"Warning", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, 0);
@@ -168,7 +168,7 @@ namespace GalriTec.Evermark.UnitMaster
                     CoreProductionRunMasterResponse out2 = null;
                     mRemoteControl.ProductionRunMaster_GetByProdRunAndMachineID(
                         $@"AGIS{App.Configuration.CurrentProductionRun}", App.Configuration.MachineID, ref out2);
-                    if (!((CoreMessage) out2).IsError &&
+                    if (!out2.IsError &&
                         out2.ProductionRunList != null && out2.ProductionRunList.Count > 0 &&
                         Operators.CompareString(out2.ProductionRunList[0].Status, "CLOSED", false) != 0 &&
                         Operators.CompareString(out2.ProductionRunList[0].MachineCenter, App.Configuration.MachineCenter, false) == 0)
@@ -198,10 +198,10 @@ namespace GalriTec.Evermark.UnitMaster
                         };
                         mProdRun = productionRunMaster;
                         mRemoteControl.ProductionRunMaster_Insert(mProdRun, ref out3);
-                        if (((CoreMessage) out3).IsError)
+                        if (out3.IsError)
                         {
                             BigMessageBox.Show(
-                                $@"Failed to create production run: AGIS{App.Configuration.CurrentProductionRun + 1}, MachineID: {App.Configuration.MachineID} on server. ErrMsg: {((CoreMessage) out3).ErrMsg}",
+                                $@"Failed to create production run: AGIS{App.Configuration.CurrentProductionRun + 1}, MachineID: {App.Configuration.MachineID} on server. ErrMsg: {out3.ErrMsg}",
                                 @"Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, 0);
                             return;
                         }
@@ -253,7 +253,7 @@ namespace GalriTec.Evermark.UnitMaster
                             // as a failure. The dialog is then not opened.
                             if (out2 != null && (out2.LabelNum != null || out2.ErrCode == ErrorCode.NotFound))
                             {
-                                if (!((CoreMessage) out2).IsError || out2.ErrCode == ErrorCode.NotFound)
+                                if (!out2.IsError || out2.ErrCode == ErrorCode.NotFound)
                                 {
                                     if (out2.ErrCode == ErrorCode.NotFound)
                                         CurrentLabelNum = 1;
@@ -271,7 +271,7 @@ namespace GalriTec.Evermark.UnitMaster
                                 {
                                     AppLogger.LogMsg(LogLevel.Err,
                                         "FrmMain.tgInbound_Click: Failed to obtain LabelNum from TicketLog. ErrMsg: {0}",
-                                        ((CoreMessage) out2).ErrMsg);
+                                        out2.ErrMsg);
                                     BigMessageBox.Show(
                                         "Failed to obtain LabelNum from TicketLog. Error has been logged. Please contact HelpDesk.",
                                         "Warning", MessageBoxButtons.OK, MessageBoxIcon.Hand,
@@ -283,7 +283,7 @@ namespace GalriTec.Evermark.UnitMaster
                             {
                                 AppLogger.LogMsg(LogLevel.Err,
                                     "FrmMain.tgInbound_Click: Failed to obtain LabelNum from TicketLog. ErrMsg: {0}",
-                                    ((CoreMessage) out2)?.ErrMsg);
+                                    out2?.ErrMsg);
                                 BigMessageBox.Show(
                                     "Failed to obtain LabelNum from TicketLog. Error has been logged. Please contact HelpDesk.",
                                     "Warning", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1,
@@ -326,7 +326,7 @@ namespace GalriTec.Evermark.UnitMaster
                     mRemoteControl.TicketLog_GetByLabelNum(labelNum, ref out2);
                     // Reprints an existing ticket. Nothing is inserted here; the label is only
                     // rebuilt from the stored ticket and sent to the printer.
-                    if (!((CoreMessage) out2).IsError && out2.TicketResponse != null)
+                    if (!out2.IsError && out2.TicketResponse != null)
                     {
                         using var frmTicket = new FrmTicket(out2.TicketResponse, true);
                         if (frmTicket.ShowDialog() == DialogResult.OK)
@@ -398,23 +398,23 @@ namespace GalriTec.Evermark.UnitMaster
                                 // are not rolled back.
                                 if (mRemoteControl.UnitMaster_Insert(outboundUnit, ref out2))
                                 {
-                                    if (((CoreMessage)out2).IsError) continue;
+                                    if (out2.IsError) continue;
                                     if (!dictionary.ContainsKey(evermarkLabel)) continue;
 
                                     if (mRemoteControl.UnitMaster_Insert(inboundUnit, ref out2))
                                     {
-                                        if (((CoreMessage)out2).IsError) continue;
+                                        if (out2.IsError) continue;
 
                                         CoreResponse out3 = null;
                                         mRemoteControl.TicketLog_Insert(frmTicket.mEvermarkLabel, ref out3);
                                         
-                                        if (((CoreMessage)out3).IsError)
+                                        if (out3.IsError)
                                         {
                                             AppLogger.LogMsg(LogLevel.Err,
                                                 "FrmMain.tgOutbound_ItemClick: Failed to perform TicketLog_Insert. ErrMsg: {0}",
-                                                ((CoreMessage)out3).ErrMsg);
+                                                out3.ErrMsg);
                                             BigMessageBox.Show(
-                                                $@"Failed to perform TicketLog insert. Error will be logged. Please contact HelpDesk. {((CoreMessage)out3).ErrMsg}",
+                                                $@"Failed to perform TicketLog insert. Error will be logged. Please contact HelpDesk. {out3.ErrMsg}",
                                                 @"Warning", MessageBoxButtons.OK, MessageBoxIcon.Hand,
                                                 MessageBoxDefaultButton.Button1, 0);
                                             continue;
@@ -472,7 +472,7 @@ namespace GalriTec.Evermark.UnitMaster
                     {
                         CoreTicketLogResponse out3 = null;
                         mRemoteControl.TicketLog_GetByLabelNum(labelNum, ref out3);
-                        if (!((CoreMessage) out3).IsError && out3.TicketResponse != null)
+                        if (!out3.IsError && out3.TicketResponse != null)
                         {
                             using var frmTicket = new FrmTicket(out3.TicketResponse, true);
                             if (frmTicket.ShowDialog() == DialogResult.OK)
@@ -602,10 +602,10 @@ namespace GalriTec.Evermark.UnitMaster
             mProdRun.TimeStamp = DateTime.Now;
             CoreResponse out2 = null;
             mRemoteControl.ProductionRunMaster_Update(mProdRun, ref out2);
-            if (((CoreMessage) out2).IsError)
+            if (out2.IsError)
             {
                 BigMessageBox.Show(
-                    $@"Failed to close production run: AGIS{App.Configuration.CurrentProductionRun}, MachineID: {App.Configuration.MachineID} on server. ErrMsg: {((CoreMessage) out2).ErrMsg}",
+                    $@"Failed to close production run: AGIS{App.Configuration.CurrentProductionRun}, MachineID: {App.Configuration.MachineID} on server. ErrMsg: {out2.ErrMsg}",
                     @"Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, 0);
             }
             else
