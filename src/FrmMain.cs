@@ -380,9 +380,11 @@ namespace GalriTec.Evermark.UnitMaster
                             // cancel can swap it into the queue. A successful print removes the
                             // entry again.
                             dictionary[evermarkLabel] = frmTicket.mEvermarkLabel;
-                            // Each unit in the list gets an outbound row, keyed by its inbound
-                            // unit. The inbound row, keyed by the label number twice, the ticket
-                            // log insert and the print happen once, until the label is printed.
+                            // Each unit in the list gets an outbound row. The
+                            // outbound row is keyed by its inbound unit, and the inbound row is
+                            // keyed by the label number twice.
+                            // The inbound row, the ticket log insert and the print happen once,
+                            // until the label is printed.
                             foreach (var unitMaster in mOutboundUnitList)
                             {
                                 NorthernApex.Evermark.Core.UnitMaster outboundUnit = new(mProdRun.ProdRun, unitMaster.InboundUnit,
@@ -456,8 +458,8 @@ namespace GalriTec.Evermark.UnitMaster
                         else
                         {
                             // Cancel path: queued labels edited earlier in this loop are replaced
-                            // by their edited versions. The outer foreach runs over a copy of
-                            // PrintQueue, so it may be changed here.
+                            // by their edited versions. This removes and re-adds items in
+                            // PrintQueue, which is safe because the outer foreach runs over a copy.
                             foreach (var keyValuePair in dictionary)
                             {
                                 PrintQueue.Remove(keyValuePair.Key);
