@@ -301,9 +301,8 @@ namespace GalriTec.Evermark.UnitMaster
                 }
                 catch (Exception ex)
                 {
-                    var ex2 = ex;
                     AppLogger.LogMsg(LogLevel.Warn, "FrmMain.tgInbound_Click: Unhandled exception. ErrMsg: {0}",
-                        ex2.Message);
+                        ex.Message);
                     // Clears the Visual Basic error state that the runtime keeps, so a handled
                     // exception leaves nothing behind.
                     ProjectData.ClearProjectError();
@@ -321,7 +320,6 @@ namespace GalriTec.Evermark.UnitMaster
                 {
                     var item = e.Item;
                     var labelNum = item.Elements[0].Text;
-                    var _ = item.Elements[1].Text;
                     CoreTicketLogResponse out2 = null;
                     mRemoteControl.TicketLog_GetByLabelNum(labelNum, ref out2);
                     // Reprints an existing ticket. Nothing is inserted here; the label is only
@@ -344,9 +342,8 @@ namespace GalriTec.Evermark.UnitMaster
                 }
                 catch (Exception ex)
                 {
-                    var ex2 = ex;
                     AppLogger.LogMsg(LogLevel.Warn, "FrmMain.tgInbound_ItemClick: Unhandled exception. ErrMsg: {0}",
-                        ex2.Message);
+                        ex.Message);
                     ProjectData.ClearProjectError();
                 }
             }
@@ -363,7 +360,6 @@ namespace GalriTec.Evermark.UnitMaster
                     var queued = false;
                     var item = e.Item;
                     var labelNum = item.Elements[0].Text;
-                    var _ = item.Elements[1].Text;
                     var dictionary = new Dictionary<EvermarkLabel, EvermarkLabel>();
                     // The ticket is searched for in the local print queue first. A match is edited
                     // and committed; when nothing matches, the code falls back to reprinting from
@@ -493,11 +489,10 @@ namespace GalriTec.Evermark.UnitMaster
                 }
                 catch (Exception ex)
                 {
-                    var ex2 = ex;
-                    BigMessageBox.Show(string.Concat("Failed to obtain EvermarkLabel. ErrMsg: ", ex2.Message),
+                    BigMessageBox.Show(string.Concat("Failed to obtain EvermarkLabel. ErrMsg: ", ex.Message),
                         Conversions.ToString(0), MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1,
                         0);
-                    AppLogger.LogMsg(LogLevel.Warn, "Failed To Process Ticket. ErrMsg: {0}", ex2.Message);
+                    AppLogger.LogMsg(LogLevel.Warn, "Failed To Process Ticket. ErrMsg: {0}", ex.Message);
                     ProjectData.ClearProjectError();
                 }
             }
